@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using User.Effect.UI;
 using DG.Tweening;
 
 public class PlayerController : MonoBehaviour
@@ -423,9 +422,8 @@ public class PlayerController : MonoBehaviour
 		mBlock.transform.localPosition = mBridgePos;
 
 		Vector3 mBlockAngle = this.gameDrawMapInfoList[mBridgeId + 1].angle;
-		// The value is -90.01 rather than -90, presumably to avoid gimbal lock. Either way, the
-		// fall code adds 360 and rotates toward 360.
-		mBlockAngle.x = -90.01f;
+		// Stood up at -90, which reads back as 270; the fall code turns it on toward 360.
+		mBlockAngle.x = -90;
 		mBlock.transform.localEulerAngles = mBlockAngle;
 
 		this.gameDrawAreaList[mAreaId].birdgeList.Add(mBlock);
@@ -867,6 +865,21 @@ public class PlayerController : MonoBehaviour
 		GameHintBtnCheckTotal();
 	}
 
+	// The hint button: while it shows a hint as available, it spends one (when the player has any)
+	// and starts the power-up.
+	public void GameHintBtnClick()
+	{
+		Image mHintImage = this.hintBtn.transform.Find ("Image").GetComponent<Image> ();
+		if (this.hintBtn.enabled && mHintImage.sprite == Resources.Load<Sprite> ("Selrelia/Images/Btn/SpeedFast"))
+		{
+			if (PlayerPrefs.GetInt("HintTotal") > 0)
+			{
+				AddHint(-1);
+			}
+			StartCoroutine(GamePowerUp());
+		}
+	}
+
 	public void ShowHelp(int mStep = 1)
 	{
 		helpIsShowing = true;
@@ -1171,10 +1184,9 @@ public class PlayerController : MonoBehaviour
 							}
 							else
 							{
-								// The timer counts down from the walk duration. This line treats
-								// the timer as a 0..1 fraction of the path, so it is exact only
-								// when the walk takes one second or less.
-								mStickPos = this.stickWalkTarget - this.stickWalkTimer * (this.stickWalkTarget - this.stickWalkFrom);
+								// The timer counts down from the walk duration, so the stick stands
+								// timer * 10 units short of the target.
+								mStickPos = this.stickWalkTarget - this.stickWalkTimer * 10 * (this.stickWalkTarget - this.stickWalkFrom).normalized;
 							}
 							this.stickObject.transform.localPosition = mStickPos;
 							this.GameDrawCameraPos(true);

@@ -7,11 +7,9 @@ using System.Text;
 using System;
 using DG.Tweening;
 using Honeti;
-using UnityEngine.Purchasing;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using UnityEngine.Networking;
 using System.Security.Cryptography;
 using UnityEngine.SocialPlatforms;
 
