@@ -14,12 +14,13 @@ public static class MainScene
 	public static readonly List<Text> texts = new List<Text>();
 	public static TextWriter output = Console.Out;
 
-	public static void Load(string matchServer)
+	// matchPlayers: the players of a public match (2 is the 1v1 mode).
+	public static void Load(string matchServer, int matchPlayers = 2)
 	{
 		scripts.Clear();
 		fields.Clear();
 		texts.Clear();
-		EngineHost.LoadScene("MainScene", () => Build(matchServer));
+		EngineHost.LoadScene("MainScene", () => Build(matchServer, matchPlayers));
 		// As the boards' owner does: hand them their page callback (set in Build), then make them.
 		((LuckyPanelMaker)scripts["LuckyPanelMaker"]).MakeMe();
 		((LuckyPanelMakerX)scripts["LuckyPanelMakerX"]).MakeMe();
@@ -61,7 +62,7 @@ public static class MainScene
 		return mObject;
 	}
 
-	static void Build(string matchServer)
+	static void Build(string matchServer, int matchPlayers)
 	{
 		GameObject mCamera = Node("Main Camera", null, typeof(Camera), typeof(ScreenShot));
 		mCamera.transform.position = new Vector3(0, 6, 0);
@@ -144,6 +145,8 @@ public static class MainScene
 		PlayerP2PNet mP2P2 = Script<PlayerP2PNet>(mNet);
 		LuckyP2PNet mLucky = Script<LuckyP2PNet>(mNet);
 		mLucky.gameMatchServerAddress = matchServer;
+		mLucky.use1v1Mode = matchPlayers == 2;
+		mLucky.gameMatchPlayerTotal = matchPlayers;
 		mP2P2.gameStartLoading = Page("Loading", mP2P, true);
 		mP2P2.game2PButton = Page("Game2PButton", mP2P, true);
 		mP2P2.publicGamePanel = Page("PublicGamePanel", mP2P, true);

@@ -1,7 +1,8 @@
 // The start: plays MainScene from typed commands, read from standard input or from the file named.
-//   dotnet run --project example -- [--data DIR] [--server HOST:PORT] [--seed N] [FILE]
+//   dotnet run --project example -- [--data DIR] [--server HOST:PORT] [--players N] [--seed N] [FILE]
 // --data is the folder of the player's saved data (one for each player on a machine); --server is
-// the match server's address (default 127.0.0.1:9050); --seed makes the runs' maps repeat.
+// the match server's address (default 127.0.0.1:9050); --players the players of a public match
+// (default 2, the 1v1 mode); --seed makes the runs' maps repeat.
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -15,10 +16,12 @@ public static class Program
 	{
 		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		string mServer = "127.0.0.1:9050", mFile = null;
+		int mPlayers = 2;
 		for (int i = 0; i < args.Length; i++)
 		{
 			if (args[i] == "--data") EngineHost.dataPath = Path.GetFullPath(args[++i]);
 			else if (args[i] == "--server") mServer = args[++i];
+			else if (args[i] == "--players") mPlayers = int.Parse(args[++i]);
 			else if (args[i] == "--seed") UnityEngine.Random.InitState(int.Parse(args[++i]));
 			else mFile = args[i];
 		}
@@ -33,7 +36,7 @@ public static class Program
 		mReader.IsBackground = true;
 		mReader.Start();
 
-		MainScene.Load(mServer);
+		MainScene.Load(mServer, mPlayers);
 		ScenePlayer mPlayer = new ScenePlayer { pace = true };
 		mPlayer.Frame();
 		// Frames go on while no command is waiting, so that the other players are answered.

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO.Hashing;
 using System.Text;
+using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -12,6 +13,7 @@ public static class GlobalHelper
 	// Above -1 a screenshot is asked for, at this many times the screen's size.
 	public static int screenShotNeeded = -1;
 	static int screenShotTotal = 0;
+	static int popMsgTotal = 0;
 	// Runs finished since the game started.
 	public static int playTimesNow = 0;
 
@@ -105,12 +107,22 @@ public static class GlobalHelper
 		return AdService.videoReady;
 	}
 
-	// Shows a message to the player.
+	// Shows a message to the player for 3 seconds.
 	public static void PopMsg(string mMsg)
 	{
 		Text mText = GlobalGameHelper.instance.popMsgText;
 		mText.text = mMsg;
 		mText.gameObject.SetActive(true);
+		int mMsgId = ++popMsgTotal;
+		DOTween.To(delegate(float mPercent)
+		{
+		}, 0, 1, 3).OnComplete(delegate
+		{
+			if (mMsgId == popMsgTotal)
+			{
+				mText.gameObject.SetActive(false);
+			}
+		});
 	}
 
 	// Writes one screenshot file under persistentDataPath, then clears the request.

@@ -244,6 +244,7 @@ public class LuckyP2PNet : MonoBehaviour
             string[] room = data.Split('|');
             clientSelfIp = room[1];
             GameAddClientClear();
+            GameGetClientUserNameByID(clientSelfId);
             PlayerP2PNet.instance.privateGameCreateRoomIDText.text = room[0];
             PlayerP2PNet.instance.privateGameRoomPlayersTotalText.text = clientInfos.Count.ToString();
         }
@@ -389,13 +390,14 @@ public class LuckyP2PNet : MonoBehaviour
     }
 
     /// <summary>
-    /// The host sends the room's players ("011"), to one player or to all with -1.
+    /// The host sends the room's players ("011"), to one player or to all with -1, while the room
+    /// waits: once the match counts down, the players keep the list they have.
     /// </summary>
     public void GameGetRoomInfo(int clientId)
     {
         for (int i = 0; i < clientInfos.Count; i++)
         {
-            if (i == clientSelfId || (clientId >= 0 && i != clientId))
+            if (i == clientSelfId || (clientId >= 0 && i != clientId) || PlayerP2PNet.gameStatus != 0)
             {
                 continue;
             }
