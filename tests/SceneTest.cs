@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Net;
@@ -29,7 +29,7 @@ public abstract class SceneTest : IDisposable
 		AdService.videoReady = true;
 	}
 
-	public void Dispose()
+	public virtual void Dispose()
 	{
 		// No script may have thrown on the way.
 		Assert.Empty(EngineHost.errors);
@@ -46,12 +46,21 @@ public abstract class SceneTest : IDisposable
 		player.Frame();
 	}
 
+	// With the network on, each frame leaves a moment for the datagrams.
+	protected bool network;
+
+	protected void Frame()
+	{
+		player.Frame();
+		if (network) Thread.Sleep(1);
+	}
+
 	protected void Until(Func<bool> done, float seconds = 20)
 	{
 		for (int i = 0; !done(); i++)
 		{
 			Assert.True(i * ScenePlayer.Step < seconds, "timed out");
-			player.Frame();
+			Frame();
 		}
 	}
 
@@ -91,7 +100,7 @@ public abstract class SceneTest : IDisposable
 public sealed class Peer : IDisposable
 {
 	readonly UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
-	public readonly ConcurrentQueue<string> received = new ConcurrentQueue<string>();
+	readonly List<string> received = new List<string>();
 
 	public Peer()
 	{
@@ -102,7 +111,8 @@ public sealed class Peer : IDisposable
 				while (true)
 				{
 					IPEndPoint mFrom = null;
-					received.Enqueue(Encoding.UTF8.GetString(udp.Receive(ref mFrom)));
+					string mText = Encoding.UTF8.GetString(udp.Receive(ref mFrom));
+					lock (received) received.Add(mText);
 				}
 			}
 			catch (Exception)
@@ -121,15 +131,21 @@ public sealed class Peer : IDisposable
 		udp.Send(mData, mData.Length, new IPEndPoint(IPAddress.Loopback, port));
 	}
 
-	// The first message received that starts with the prefix, waiting for it as the game runs.
+	// Takes the earliest message not yet taken that starts with the prefix, waiting for it as the
+	// game runs.
 	public string Expect(string prefix, Action frame)
 	{
 		for (int i = 0; i < 2000; i++)
 		{
-			string mText;
-			while (received.TryDequeue(out mText))
+			lock (received)
 			{
-				if (mText.StartsWith(prefix)) return mText;
+				int mAt = received.FindIndex(m => m.StartsWith(prefix));
+				if (mAt >= 0)
+				{
+					string mText = received[mAt];
+					received.RemoveAt(mAt);
+					return mText;
+				}
 			}
 			frame();
 			Thread.Sleep(1);
