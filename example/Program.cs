@@ -1,8 +1,9 @@
 // The start: plays MainScene from typed commands, read from standard input or from the file named.
-//   dotnet run --project example -- [--data DIR] [--server HOST:PORT] [--players N] [--seed N] [FILE]
+//   dotnet run --project example -- [--data DIR] [--server HOST:PORT] [--players N] [--world N] [--seed N] [FILE]
 // --data is the folder of the player's saved data (one for each player on a machine); --server is
 // the match server's address (default 127.0.0.1:9050); --players the players of a public match
-// (default 2, the 1v1 mode); --seed makes the runs' maps repeat.
+// (default 2, the 1v1 mode); --world the world the player picks (0 the endless run, above 0 the
+// level runs, saved); --seed makes the runs' maps repeat.
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -17,11 +18,13 @@ public static class Program
 		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		string mServer = "127.0.0.1:9050", mFile = null;
 		int mPlayers = 2;
+		string mWorld = null;
 		for (int i = 0; i < args.Length; i++)
 		{
 			if (args[i] == "--data") EngineHost.dataPath = Path.GetFullPath(args[++i]);
 			else if (args[i] == "--server") mServer = args[++i];
 			else if (args[i] == "--players") mPlayers = int.Parse(args[++i]);
+			else if (args[i] == "--world") mWorld = args[++i];
 			else if (args[i] == "--seed") UnityEngine.Random.InitState(int.Parse(args[++i]));
 			else mFile = args[i];
 		}
@@ -36,6 +39,11 @@ public static class Program
 		mReader.IsBackground = true;
 		mReader.Start();
 
+		if (mWorld != null)
+		{
+			PlayerPrefs.SetInt("World", int.Parse(mWorld));
+			PlayerPrefs.Save();
+		}
 		MainScene.Load(mServer, mPlayers);
 		ScenePlayer mPlayer = new ScenePlayer { pace = true };
 		mPlayer.Frame();

@@ -110,8 +110,9 @@ public sealed class ScenePlayer
 		if (mPlayer.stickObject && mPlayer.gameDrawAreaList.Count > 0 && mPlayer.gameDrawAreaList[0].birdgeList.Count > 0)
 		{
 			Transform mBridge = mPlayer.gameDrawAreaList[0].birdgeList[mPlayer.gameDrawAreaList[0].birdgeList.Count - 1].transform;
-			mText.AppendFormat("stick: at {0}, status {1}; bridge: at {2}, length {3:F2}, angles {4}\n", mPlayer.stickObject.transform.localPosition,
-				mPlayer.stickStatus, mBridge.localPosition, mBridge.localScale.z, mBridge.localEulerAngles);
+			mText.AppendFormat("stick: at {0}, status {1}{5}; bridge: at {2}, length {3:F2}, angles {4}\n", mPlayer.stickObject.transform.localPosition,
+				mPlayer.stickStatus, mBridge.localPosition, mBridge.localScale.z, mBridge.localEulerAngles,
+				mPlayer.stickObject.transform.Find("Status").GetChild(0).gameObject.activeSelf ? ", shield on" : string.Empty);
 		}
 		// The platform the stick aims at: the one after the bridges built so far.
 		int mNext = mPlayer.gameDrawAreaList.Count > 0 ? mPlayer.gameDrawAreaList[0].birdgeList.Count : -1;

@@ -148,33 +148,32 @@ public class LuckyP2PNet : MonoBehaviour
                 }
                 continue;
             }
-            int clientId = from.Equals(serverEndPoint) ? -1 : GameGetClientId(from);
-            if (clientId >= 0)
+            try
             {
-                clientInfos[clientId].activeTime = timeStamp;
-                PlayerP2PNet.instance.GameClientMsgAdd(text, clientId);
+                int clientId = from.Equals(serverEndPoint) ? -1 : GameGetClientId(from);
+                if (clientId >= 0)
+                {
+                    clientInfos[clientId].activeTime = timeStamp;
+                    PlayerP2PNet.instance.GameClientMsgAdd(text, clientId);
+                    continue;
+                }
             }
-            else
+            catch (Exception)
             {
-                socketMsgList.Enqueue(new KeyValuePair<IPEndPoint, string>(from, text));
+                // A list changed under this thread: Update hands the message on.
             }
+            socketMsgList.Enqueue(new KeyValuePair<IPEndPoint, string>(from, text));
         }
     }
 
     private int GameGetClientId(EndPoint from)
     {
-        try
+        for (int i = 0; i < clientList.Count; i++)
         {
-            for (int i = 0; i < clientList.Count; i++)
+            if (i != clientSelfId && from.Equals(clientList[i]))
             {
-                if (i != clientSelfId && from.Equals(clientList[i]))
-                {
-                    return i;
-                }
+                return i;
             }
-        }
-        catch (ArgumentOutOfRangeException)
-        {
         }
         return -1;
     }

@@ -45,11 +45,11 @@ public sealed class MatchServer : IDisposable
 	{
 		while (true)
 		{
-			IPEndPoint mFrom = new IPEndPoint(IPAddress.Any, 0);
-			string mText;
 			try
 			{
-				mText = Encoding.UTF8.GetString(socket.Receive(ref mFrom));
+				IPEndPoint mFrom = new IPEndPoint(IPAddress.Any, 0);
+				string mText = Encoding.UTF8.GetString(socket.Receive(ref mFrom));
+				if (mText.Length > 0) Handle(mText[0], mText.Substring(1), mFrom);
 			}
 			catch (ObjectDisposedException)
 			{
@@ -57,11 +57,6 @@ public sealed class MatchServer : IDisposable
 			}
 			catch (SocketException)
 			{
-				continue;
-			}
-			if (mText.Length > 0)
-			{
-				Handle(mText[0], mText.Substring(1), mFrom);
 			}
 		}
 	}
