@@ -35,7 +35,7 @@ public sealed class ScenePlayer
 
 	public void Run(string line)
 	{
-		string[] mWords = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		string[] mWords = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 		if (mWords.Length == 0 || mWords[0].StartsWith("#")) return;
 		Func<int, float> mNumber = i => float.Parse(mWords[i], CultureInfo.InvariantCulture);
 		switch (mWords[0])
@@ -50,21 +50,21 @@ public sealed class ScenePlayer
 				Frame();
 				break;
 			case "drag":
-				string[] mDrag = line.Trim().Split(' ');
 				EngineHost.SetMouse(true);
-				for (int i = Math.Max(1, (int)Math.Round(float.Parse(mDrag[3], CultureInfo.InvariantCulture) / Step)); i > 0; i--)
+				for (int i = Math.Max(1, (int)Math.Round(mNumber(3) / Step)); i > 0; i--)
 				{
-					EngineHost.SetAxes(float.Parse(mDrag[1], CultureInfo.InvariantCulture), float.Parse(mDrag[2], CultureInfo.InvariantCulture));
+					EngineHost.SetAxes(mNumber(1), mNumber(2));
 					Frame();
 				}
 				EngineHost.SetMouse(false);
 				Frame();
 				break;
 			case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), mWords[1])); Frame(); break;
-			case "click": Click(line.Trim().Split(' ')); break;
+			case "click": Click(mWords); break;
 			case "type":
 				InputField mField = MainScene.fields[mWords[1]];
-				mField.text = mWords.Length > 2 ? mWords[2] : string.Empty;
+				string[] mTyped = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+				mField.text = mTyped.Length > 2 ? mTyped[2] : string.Empty;
 				mField.onEndEdit.Invoke(mField.text);
 				Frame();
 				break;

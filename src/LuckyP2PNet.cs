@@ -153,8 +153,7 @@ public class LuckyP2PNet : MonoBehaviour
                 int clientId = from.Equals(serverEndPoint) ? -1 : GameGetClientId(from);
                 if (clientId >= 0)
                 {
-                    clientInfos[clientId].activeTime = timeStamp;
-                    PlayerP2PNet.instance.GameClientMsgAdd(text, clientId);
+                    GameClientMsgHandOn(text, clientId);
                     continue;
                 }
             }
@@ -196,10 +195,15 @@ public class LuckyP2PNet : MonoBehaviour
             }
             if (clientId >= 0)
             {
-                clientInfos[clientId].activeTime = timeStamp;
-                PlayerP2PNet.instance.GameClientMsgAdd(msg.Value, clientId);
+                GameClientMsgHandOn(msg.Value, clientId);
             }
         }
+    }
+
+    private void GameClientMsgHandOn(string text, int clientId)
+    {
+        clientInfos[clientId].activeTime = timeStamp;
+        PlayerP2PNet.instance.GameClientMsgAdd(text, clientId);
     }
 
     private void GameServerMsgParse(string text)
