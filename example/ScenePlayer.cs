@@ -114,6 +114,9 @@ public sealed class ScenePlayer
 				mPlayer.stickStatus, mBridge.localPosition, mBridge.localScale.z, mBridge.localEulerAngles,
 				mPlayer.stickObject.transform.Find("Status").GetChild(0).gameObject.activeSelf ? ", shield on" : string.Empty);
 		}
+		Sprite mHint = mPlayer.hintBtn.transform.Find("Image").GetComponent<Image>().sprite;
+		mText.AppendFormat("hint button: {0}, {1}\n", mPlayer.hintBtn.gameObject.activeInHierarchy ? "shown" : "hidden",
+			mHint && mHint.name == "SpeedFast" ? "offers a hint (SpeedFast)" : "no hint (" + (mHint ? mHint.name : "no image") + ")");
 		// The platform the stick aims at: the one after the bridges built so far.
 		int mNext = mPlayer.gameDrawAreaList.Count > 0 ? mPlayer.gameDrawAreaList[0].birdgeList.Count : -1;
 		if (mPlayer.stickStatus >= 0 && mNext >= 0 && mNext < mPlayer.gameDrawMapInfoList.Count)

@@ -663,6 +663,8 @@ public class PlayerController : MonoBehaviour
 			this.GameDrawCameraPos(true);
 
 			GlobalGameHelper.btnClicked = 5;
+			this.hintBtn.gameObject.SetActive(true);
+			this.AddHint(0);
 
 			MainController.instance.gameIsRunning = 1;
 
@@ -787,6 +789,8 @@ public class PlayerController : MonoBehaviour
 			this.GameDrawStickAction(3, 0);
 			this.stickStatus = 0;
 			this.GameDrawCameraPos(true);
+			this.hintBtn.gameObject.SetActive(true);
+			this.AddHint(0);
 
 			if (GlobalHelper.AdIsDisable() == 0)
 			{

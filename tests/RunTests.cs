@@ -132,17 +132,17 @@ public class RunTests : SceneTest
 		Assert.Equal(offered, Shown("ContinuePage"));
 	}
 
+	// A new player in world 0 has the hint free in the first levels; the button is back in the next
+	// run, where a saved hint is spent.
 	[Fact]
-	public void AHintStartsTheShieldThatBreaksTheNextStone()
+	public void AHintStartsTheShieldThatBreaksTheNextStoneInEachRun()
 	{
 		Load();
-		player.Run("click PlayerController.AddHint 3");
-		Assert.Equal("3", Game.hintTotalText.text);
 		player.Run("click PlayerController.GameStart");
+		Assert.Equal("0", Game.hintTotalText.text);
 		Until(() => Game.stickStatus == 0);
 		player.Run("click PlayerController.GameHintBtnClick");
-		Assert.Equal(2, PlayerPrefs.GetInt("HintTotal"));
-		Assert.Equal("2", Game.hintTotalText.text);
+		Assert.Equal(0, PlayerPrefs.GetInt("HintTotal"));
 		Transform mShield = Game.stickObject.transform.Find("Status/Shield");
 		Assert.True(mShield.gameObject.activeSelf);
 		Assert.Equal(1, Game.stickObject.GetComponent<BlockManager>().itemStatus);
@@ -158,6 +158,16 @@ public class RunTests : SceneTest
 		Assert.False(mShield.gameObject.activeSelf);
 		Assert.Equal(0, Game.stickObject.GetComponent<BlockManager>().itemStatus);
 		Assert.Equal(1f, Game.hintBtn.image.fillAmount);
+		Miss();
+		Assert.False(Game.hintBtn.gameObject.activeSelf);
+		player.Run("click PlayerController.AddHint 1");
+		player.Run("click PlayerController.GameStart");
+		Assert.True(Game.hintBtn.gameObject.activeSelf);
+		Until(() => Game.stickStatus == 0);
+		player.Run("click PlayerController.GameHintBtnClick");
+		Assert.Equal("0", Game.hintTotalText.text);
+		Assert.Equal(0, PlayerPrefs.GetInt("HintTotal"));
+		Assert.True(Game.stickObject.transform.Find("Status/Shield").gameObject.activeSelf);
 	}
 
 	[Fact]
