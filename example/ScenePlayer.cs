@@ -130,7 +130,12 @@ public sealed class ScenePlayer
 			for (int i = 0; i < mNet.clientInfos.Count; i++)
 			{
 				PlayerP2PNetGameClientInfo mInfo = mNet.clientInfos[i];
-				mText.AppendFormat("player {0}{1}: {2}, score {3}, status {4}\n", i, i == mNet.clientSelfId ? " (me)" : string.Empty, mInfo.GetUserName(), mInfo.score, mInfo.status);
+				mText.AppendFormat("player {0}{1}: {2}, score {3}, status {4}", i, i == mNet.clientSelfId ? " (me)" : string.Empty, mInfo.GetUserName(), mInfo.score, mInfo.status);
+				if (i != mNet.clientSelfId && mInfo.stickObject)
+				{
+					mText.AppendFormat("; stick: at {0}, angles {1}", mInfo.stickObject.transform.localPosition, mInfo.stickObject.transform.localEulerAngles);
+				}
+				mText.Append("\n");
 			}
 		}
 		return mText.ToString();
