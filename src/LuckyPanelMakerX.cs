@@ -197,7 +197,9 @@ public class LuckyPanelMakerX : MonoBehaviour
     {
         for (int i = 0; i < listPanels.Count; i++)
         {
-            if (scrollBgPanel != null) DestroyObject(scrollBgPanel.transform.Find(listPanels[i].name).gameObject);
+            // A new page's background twin is made a frame after it, so it may not be there yet.
+            Transform _bgTrans = scrollBgPanel != null ? scrollBgPanel.transform.Find(listPanels[i].name) : null;
+            if (_bgTrans) DestroyObject(_bgTrans.gameObject);
             DestroyObject(listPanels[i]);
         }
         listPanels.Clear();
@@ -278,6 +280,8 @@ public class LuckyPanelMakerX : MonoBehaviour
         GameObject[] mPanels = new GameObject[2];
         for (int i = 0; i < mPanelTotal; i++)
         {
+            // A page cleared or dropped before its twin was made gets no twin and no callback.
+            if (i > 0 && !listPanels.Contains(mPanels[0])) yield break;
             GameObject mPanel = Instantiate(areaPanelPrefab, mPos, Quaternion.identity);
             mPanel.transform.SetParent(mPanelParents[i].transform, false);
             mPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(areaPanelWidth, areaPanelHeight);

@@ -19,7 +19,7 @@ public class LuckyTransformTween : MonoBehaviour {
     public float angleCheck = 250f;
 
     // Use this for initialization
-    void Start () {
+    void Awake () {
         objectTransform = gameObject.transform;
     }
 
@@ -27,9 +27,9 @@ public class LuckyTransformTween : MonoBehaviour {
     {
         bool _isValueDifferent = true;
         if (!objectTransform) return false;
-        // Repeating the pending target, or asking for the current value, changes nothing and adds
-        // no time.
-        if (isTargeted[mId] && targetVector[mId] == mPos) return false;
+        // Repeating the pending target changes nothing and adds no time. With no target pending,
+        // asking for the current value changes nothing either.
+        if (isTargeted[mId]) return targetVector[mId] != mPos;
         if (mId == 0)
         {
             if (mPos == objectTransform.position) return false;

@@ -11,6 +11,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using System.Security.Cryptography;
+using System.Globalization;
 using UnityEngine.SocialPlatforms;
 
 public class PlayerP2PNet : MonoBehaviour
@@ -64,12 +65,12 @@ public class PlayerP2PNet : MonoBehaviour
                int x = 0;
                if (mText != null && mText.Length > 2)
                {
-                   x = int.Parse(mText);
+                   int.TryParse(mText, out x);
                }
-               if (x > 0)
+               if (x > 0 && x <= IPEndPoint.MaxPort)
                {
                    bb = true;
-                   PlayerPrefs.SetInt(p2pPortSaveKey, int.Parse(mText));
+                   PlayerPrefs.SetInt(p2pPortSaveKey, x);
                    PlayerPrefs.Save();
                    LuckyP2PNet.instance.gameServerIsStarted = false;
                    StartCoroutine(LuckyP2PNet.instance.GameServerStart());
@@ -128,14 +129,14 @@ public class PlayerP2PNet : MonoBehaviour
                 {
                     gamePlayerPosTimerId++;
                     string posStr = string.Empty;
-                    posStr += string.Format("{0}_{1}_", gamePlayerPosTimerId, Time.time);
-                    posStr += string.Format("{0:F3}_{1:F3}_{2:F3}_{3:F3}_", PlayerController.instance.stickObject.transform.localPosition.x,
+                    posStr += string.Format(CultureInfo.InvariantCulture, "{0}_{1}_", gamePlayerPosTimerId, Time.time);
+                    posStr += string.Format(CultureInfo.InvariantCulture, "{0:F3}_{1:F3}_{2:F3}_{3:F3}_", PlayerController.instance.stickObject.transform.localPosition.x,
                         PlayerController.instance.stickObject.transform.localPosition.y,
                         PlayerController.instance.stickObject.transform.localPosition.z,
                         PlayerController.instance.stickObject.transform.localEulerAngles.y);
 
                     GameObject gameObjectNow = gameDrawArea.birdgeList[gameDrawArea.birdgeList.Count - 1];
-                    posStr += string.Format("{0}_{1:F3}_{2:F3}_{3:F3}_", gameDrawArea.birdgeList.Count - 1, gameObjectNow.transform.localEulerAngles.x, gameObjectNow.transform.localEulerAngles.y, gameObjectNow.transform.localScale.z);LuckyP2PNet.instance.SocketSend("120" + posStr);
+                    posStr += string.Format(CultureInfo.InvariantCulture, "{0}_{1:F3}_{2:F3}_{3:F3}_", gameDrawArea.birdgeList.Count - 1, gameObjectNow.transform.localEulerAngles.x, gameObjectNow.transform.localEulerAngles.y, gameObjectNow.transform.localScale.z);LuckyP2PNet.instance.SocketSend("120" + posStr);
                     gamePlayerPosTimer += 0.05f;
                 }
             }
@@ -295,7 +296,7 @@ public class PlayerP2PNet : MonoBehaviour
             {
                 if (LuckyP2PNet.instance.clientSelfId == 0)
                 {
-                    LuckyP2PNet.instance.SocketSend("002" + mData + "," + string.Format("{0:F5}", (gameWillStartTime - Time.time)), mClientId);
+                    LuckyP2PNet.instance.SocketSend("002" + mData + "," + string.Format(CultureInfo.InvariantCulture, "{0:F5}", (gameWillStartTime - Time.time)), mClientId);
                 }
                 yield break;
             }
@@ -304,8 +305,8 @@ public class PlayerP2PNet : MonoBehaviour
                 if (LuckyP2PNet.instance.clientSelfId != 0 && gameWillStartTimeChecked == 0)
                 {
                     string[] wsDataStrs = mData.Split(',');
-                    float timeStart = float.Parse(wsDataStrs[0]);
-                    float waitSecond = float.Parse(wsDataStrs[1]);
+                    float timeStart = float.Parse(wsDataStrs[0], CultureInfo.InvariantCulture);
+                    float waitSecond = float.Parse(wsDataStrs[1], CultureInfo.InvariantCulture);
                     waitSecond -= (Time.time - timeStart) / 2;
 
                     if (gameStatus > 2)
@@ -488,17 +489,17 @@ public class PlayerP2PNet : MonoBehaviour
                     if (id > LuckyP2PNet.instance.clientInfos[mClientId].lastPosId)
                     {
                         float timeLast = LuckyP2PNet.instance.clientInfos[mClientId].lastPosTime;
-                        float timeNew = float.Parse(mDataStrs[1]);
+                        float timeNew = float.Parse(mDataStrs[1], CultureInfo.InvariantCulture);
 
                         LuckyP2PNet.instance.clientInfos[mClientId].lastPosId = id;
                         LuckyP2PNet.instance.clientInfos[mClientId].lastPosTime = timeNew;
 
                         Vector3 targetLocalPos = gamePlayerStartPos;
-                        targetLocalPos.x = float.Parse(mDataStrs[2]);
-                        targetLocalPos.y = float.Parse(mDataStrs[3]);
-                        targetLocalPos.z = float.Parse(mDataStrs[4]);
+                        targetLocalPos.x = float.Parse(mDataStrs[2], CultureInfo.InvariantCulture);
+                        targetLocalPos.y = float.Parse(mDataStrs[3], CultureInfo.InvariantCulture);
+                        targetLocalPos.z = float.Parse(mDataStrs[4], CultureInfo.InvariantCulture);
                         Vector3 targetLocalAngle = Vector3.zero;
-                        targetLocalAngle.y = float.Parse(mDataStrs[5]);
+                        targetLocalAngle.y = float.Parse(mDataStrs[5], CultureInfo.InvariantCulture);
 
                         if (LuckyP2PNet.instance.gameMatchType == 0 && LuckyP2PNet.instance.use1v1Mode)
                         {
@@ -525,13 +526,13 @@ public class PlayerP2PNet : MonoBehaviour
                         }
                         else if (mBridgeId >= 0)
                         {
-                            targetLocalAngle.x = float.Parse(mDataStrs[7]);
-                            targetLocalAngle.y = float.Parse(mDataStrs[8]);
+                            targetLocalAngle.x = float.Parse(mDataStrs[7], CultureInfo.InvariantCulture);
+                            targetLocalAngle.y = float.Parse(mDataStrs[8], CultureInfo.InvariantCulture);
                             targetLocalAngle.z = 0;
                             targetLocalPos = Vector3.zero;
                             targetLocalPos.x = 1;
                             targetLocalPos.y = 1;
-                            targetLocalPos.z = float.Parse(mDataStrs[9]);
+                            targetLocalPos.z = float.Parse(mDataStrs[9], CultureInfo.InvariantCulture);
 
                             GameObject gameObjectNow = gameDrawArea.birdgeList[mBridgeId];
 
@@ -574,7 +575,10 @@ public class PlayerP2PNet : MonoBehaviour
                     GameObject gameObject = LuckyP2PNet.instance.clientInfos[mClientId].areaInfo.selfObject;
                     gameObject.transform.DOKill(true);
                     gameObject.transform.DOLocalMoveY(-5, 0.35f);
-                    LuckyP2PNet.instance.clientInfos[mClientId].areaInfo.stickObject.transform.DOLocalMoveY(-20, 1.5f);
+                    if (LuckyP2PNet.instance.clientInfos[mClientId].areaInfo.stickObject)
+                    {
+                        LuckyP2PNet.instance.clientInfos[mClientId].areaInfo.stickObject.transform.DOLocalMoveY(-20, 1.5f);
+                    }
                 }
                 GameDrawAreaResetPos();
             }
@@ -965,7 +969,7 @@ public class PlayerP2PNet : MonoBehaviour
             {
                 if (gameWillStartTimeChecked == 0)
                 {
-                    LuckyP2PNet.instance.SocketSend("001" + string.Format("{0:F5}", Time.time), 0);
+                    LuckyP2PNet.instance.SocketSend("001" + string.Format(CultureInfo.InvariantCulture, "{0:F5}", Time.time), 0);
                 }
             });
         }

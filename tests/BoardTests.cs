@@ -52,7 +52,7 @@ public class BoardTests : SceneTest
 		LuckyTransformTween mTween = new GameObject("Tweened", typeof(LuckyTransformTween)).GetComponent<LuckyTransformTween>();
 		Transform mTransform = mTween.transform;
 		mTransform.localEulerAngles = new Vector3(0, 10, 0);
-		player.Frame();
+		// The targets are set in the frame the tween is added, before its first frame.
 		mTween.SetTargetLocalPos(new Vector3(0, 0, 10), 1);
 		// From 10 to 350 the short way is back through 0.
 		mTween.SetTargetLocalAngle(new Vector3(0, 350, 0), 1);

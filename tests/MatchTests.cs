@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
 using UnityEngine;
@@ -50,10 +51,13 @@ public class MatchTests : SceneTest
 	{
 		StartPublicMatch();
 		Assert.Equal("12345", Game.levelSeeds);
+		// The positions read the same on a device that writes decimal commas.
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		peer.Send("1201_0.5_1.000_0.000_3.000_90.000_0_300.000_0.000_4.000_", port);
 		Transform mStick = Net.clientInfos[1].stickObject.transform;
 		Transform mBridge = Net.clientInfos[1].areaInfo.birdgeList[0].transform;
 		Until(() => mStick.localPosition == new Vector3(1, 0, 3) && mBridge.localScale.z == 4);
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		Assert.Equal(90f, mStick.localEulerAngles.y, 2);
 		Assert.Equal(300f, mBridge.localEulerAngles.x, 2);
 		Hit();
@@ -121,8 +125,11 @@ public class MatchTests : SceneTest
 
 			player.Run("click PlayerP2PNet.PrivateGameStart");
 			string mSeeds = peer.Expect("200", Frame).Substring(3);
+			// The clock sync reads the same on a device that writes decimal commas.
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 			peer.Send("0011.00000", port);
-			Assert.StartsWith("0021.00000,", peer.Expect("002", Frame));
+			Assert.Matches(@"^0021\.00000,\d+\.\d{5}$", peer.Expect("002", Frame));
+			CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 			peer.Send("1000", port);
 			Until(() => PlayerP2PNet.gameStatus == 1);
 			Assert.Equal(mSeeds, Game.levelSeeds);
