@@ -80,7 +80,7 @@ public class LuckyPanelMaker : MonoBehaviour {
         if (dddMask != null) dddMask.GetComponent<Image>().color = bgColor;
         // Pages needed for the item range, counting itemTotal itself: itemTotal 10,
         // panelBtnStartId 1, areaItemTotal 4 gives ceil(10 / 4) = 3 pages.
-        areaTotal = (int)Mathf.Ceil((float)(itemTotal+1 - panelBtnStartId) / (float)areaItemTotal);
+        areaTotal = (int)Mathf.Ceil((float)(itemTotal+1 - panelBtnStartId) / areaItemTotal);
         // At least one page is kept even when there are no items, so the page-range math below
         // always has a page 0.
         if (areaTotal < 1) areaTotal = 1;
@@ -101,7 +101,7 @@ public class LuckyPanelMaker : MonoBehaviour {
 
         // Page holding the current item: itemNowId 9, start 1, 4 per page gives floor(8 / 4) = 2.
         // Items before the start id fall back to page 0.
-        int nowAreaId = Mathf.FloorToInt((float)(itemNowId - panelBtnStartId) / (float)areaItemTotal);
+        int nowAreaId = Mathf.FloorToInt((float)(itemNowId - panelBtnStartId) / areaItemTotal);
         if (nowAreaId < 0) nowAreaId = 0;
         float tmpNowId = (itemNowId - panelBtnStartId) % areaItemTotal;
         // The scroll offset has the opposite sign to direction. With the default -1 the board

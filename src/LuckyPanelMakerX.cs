@@ -86,7 +86,7 @@ public class LuckyPanelMakerX : MonoBehaviour
         panelMainWidth2 = panelMainWidth / 2;
 
         if (dddMask != null) dddMask.GetComponent<Image>().color = bgColor;
-        areaTotal = (int)Mathf.Ceil((float)(itemTotal + 1 - panelBtnStartId) / (float)areaItemTotal);
+        areaTotal = (int)Mathf.Ceil((float)(itemTotal + 1 - panelBtnStartId) / areaItemTotal);
         if (areaTotal < 1) areaTotal = 1;
         if (direction < 0)
         {
@@ -103,7 +103,7 @@ public class LuckyPanelMakerX : MonoBehaviour
             panelMovedPosX = areaMinWidth;
         }
 
-        areaNowId = Mathf.FloorToInt((float)(itemNowId - panelBtnStartId) / (float)areaItemTotal);
+        areaNowId = Mathf.FloorToInt((float)(itemNowId - panelBtnStartId) / areaItemTotal);
         if (areaNowId < 0) areaNowId = 0;
         float tmpNowId = (itemNowId - panelBtnStartId) % areaItemTotal;
         // The offset is opposite to the page position: page 2 with direction -1 sits at x 2000.

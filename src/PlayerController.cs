@@ -415,7 +415,7 @@ public class PlayerController : MonoBehaviour
 		// grows in length through scale.z.
 		mBridgePos.y = -0.5f;
 
-		GameObject mBlock = (GameObject)GameObject.Instantiate(mAreaId == 0 ? blockPrefab : blockPrefab2);
+		GameObject mBlock = GameObject.Instantiate(mAreaId == 0 ? blockPrefab : blockPrefab2);
 		mBlock.GetComponent<MeshFilter>().mesh = this.blockMesh;
 		mBlock.transform.SetParent(this.gameDrawAreaList[mAreaId].selfObject.transform, false);
 		mBlock.transform.localScale = new Vector3(1, 1, 0.5f);
@@ -457,12 +457,12 @@ public class PlayerController : MonoBehaviour
 			GameObject mBlock;
 			if (mAreaId > -1)
 			{
-				mBlock = (GameObject)GameObject.Instantiate((mAreaId == 0? this.groundBlockPrefab : this.groundBlockPrefab2));
+				mBlock = GameObject.Instantiate(mAreaId == 0? this.groundBlockPrefab : this.groundBlockPrefab2);
 				mBlock.transform.localScale = new Vector3(1, 1, this.gameDrawMapInfoList[mBridgeId].width / this.groundBlockSize);
 			}
 			else
 			{
-				mBlock = (GameObject)GameObject.Instantiate(this.blockPrefab);
+				mBlock = GameObject.Instantiate(this.blockPrefab);
 				mBlock.transform.localScale = new Vector3(this.groundBlockSize, this.groundBlockSize, this.gameDrawMapInfoList[mBridgeId].width);
 
 				mPos.y = -0.75f;
@@ -556,7 +556,7 @@ public class PlayerController : MonoBehaviour
 	{
 		yield return null;
 		mPos.y = 0.5f;
-		GameObject mBlock = (GameObject)GameObject.Instantiate(this.stonePrefab);
+		GameObject mBlock = GameObject.Instantiate(this.stonePrefab);
 		mBlock.transform.SetParent(this.gameDrawAreaList[mAreaId].selfObject.transform, false);
 		BlockManager mBlockManger = mBlock.GetComponent<BlockManager>();
 		mBlock.transform.localPosition = mPos;
@@ -567,7 +567,7 @@ public class PlayerController : MonoBehaviour
 	{
 		if (mManager.gameObject)
 		{
-			ParticleSystem mEffect = (ParticleSystem)GameObject.Instantiate(this.stoneEffectPrefab);
+			ParticleSystem mEffect = GameObject.Instantiate(this.stoneEffectPrefab);
 			mEffect.transform.SetParent(mManager.gameObject.transform.parent, false);
 			mEffect.transform.localPosition = mManager.transform.localPosition;
 			GameObject.Destroy(mEffect.gameObject, 5);
@@ -1288,7 +1288,7 @@ public class PlayerController : MonoBehaviour
 				{
 					GlobalMarketHelper.SubmitScore(1, level);
 				}
-				ParticleSystem mEffect = (ParticleSystem)GameObject.Instantiate(this.gameOverEffectPrefab);
+				ParticleSystem mEffect = GameObject.Instantiate(this.gameOverEffectPrefab);
 				mEffect.transform.SetParent(this.gameDrawAreaList[0].selfObject.transform.parent, false);
 				mEffect.transform.localPosition = stickObject.transform.localPosition;
 			}
