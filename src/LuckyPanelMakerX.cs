@@ -105,7 +105,6 @@ public class LuckyPanelMakerX : MonoBehaviour
 
         areaNowId = Mathf.FloorToInt((float)(itemNowId - panelBtnStartId) / areaItemTotal);
         if (areaNowId < 0) areaNowId = 0;
-        float tmpNowId = (itemNowId - panelBtnStartId) % areaItemTotal;
         // The offset is opposite to the page position: page 2 with direction -1 sits at x 2000.
         panelMovedPosX = -areaNowId * areaPanelWidth * direction;
         DrawPanleSetPos();

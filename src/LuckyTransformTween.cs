@@ -25,7 +25,6 @@ public class LuckyTransformTween : MonoBehaviour {
 
     bool SetTargetDiff(int mId, Vector3 mPos)
     {
-        bool _isValueDifferent = true;
         if (!objectTransform) return false;
         // Repeating the pending target changes nothing and adds no time. With no target pending,
         // asking for the current value changes nothing either.
@@ -50,7 +49,7 @@ public class LuckyTransformTween : MonoBehaviour {
         {
             if (mPos == objectTransform.localEulerAngles) return false;
         }
-        return _isValueDifferent;
+        return true;
     }
 
     /// <summary>

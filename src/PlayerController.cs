@@ -558,7 +558,6 @@ public class PlayerController : MonoBehaviour
 		mPos.y = 0.5f;
 		GameObject mBlock = GameObject.Instantiate(this.stonePrefab);
 		mBlock.transform.SetParent(this.gameDrawAreaList[mAreaId].selfObject.transform, false);
-		BlockManager mBlockManger = mBlock.GetComponent<BlockManager>();
 		mBlock.transform.localPosition = mPos;
 		yield return null;
 	}
@@ -940,7 +939,7 @@ public class PlayerController : MonoBehaviour
 		{
 			instance = this;
 		}
-		if (!MainController.instance || SceneManager.GetActiveScene().name.ToString() != "MainScene")
+		if (!MainController.instance || SceneManager.GetActiveScene().name != "MainScene")
 			return;
 
 		if (MainController.instance.gameIsRunning > 0)
@@ -1071,8 +1070,7 @@ public class PlayerController : MonoBehaviour
 								mAngle.x = 0;
 								Vector3 mStickPos = mBridgePos;
 								mStickPos.y = mMapInfo.pos.y;
-								float mLength = 0;
-								mLength = mMapInfo.length;
+								float mLength = mMapInfo.length;
 
 								this.stickWalkTarget = mMapInfo.pos;
 								this.stickWalkTarget.y = this.stickZeroPos.y;

@@ -379,9 +379,7 @@ public class PlayerP2PNet : MonoBehaviour
                                 else
                                 {
                                     IPEndPoint newClientIp = new IPEndPoint(IPAddress.Parse(mDataStrsD[0]), int.Parse(mDataStrsD[1]));
-                                    EndPoint oldClientIp = LuckyP2PNet.instance.clientList[iClient];
                                     LuckyP2PNet.instance.clientList[iClient] = newClientIp;
-                                    oldClientIp = null;
                                     gameClientInfo.clientId = iClient;
                                     gameClientInfo.clientIp = mDataStrs[i];
                                     gameClientInfo.userName = "#";
@@ -1014,7 +1012,7 @@ public class PlayerP2PNet : MonoBehaviour
                 }
                 else
                 {
-                    LuckyP2PNet.instance.SocketSend("200" + PlayerController.instance.levelSeeds.ToString());
+                    LuckyP2PNet.instance.SocketSend("200" + PlayerController.instance.levelSeeds);
                 }
             });
         }
@@ -1113,10 +1111,9 @@ public class PlayerP2PNet : MonoBehaviour
                 if (PlayerController.instance.stickStatus > 0)
                 {
                     PlayerController.instance.GameOverAnimate(1, PlayerController.instance.stickObject);
-                    Vector3 r = PlayerController.instance.stickObject.transform.localPosition;
-                    r = PlayerController.instance.stickObject.transform.localEulerAngles;
-                    r.y = 180;
-                    PlayerController.instance.stickObject.transform.localEulerAngles = r;
+                    Vector3 stickAngle = PlayerController.instance.stickObject.transform.localEulerAngles;
+                    stickAngle.y = 180;
+                    PlayerController.instance.stickObject.transform.localEulerAngles = stickAngle;
                 }
                 ParticleSystem gameOverEffect = Instantiate<ParticleSystem>(PlayerController.instance.gameOverEffectPrefab);
                 gameOverEffect.transform.SetParent(PlayerController.instance.gameDrawAreaList[0].selfObject.transform.parent, false);
