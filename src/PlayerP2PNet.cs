@@ -61,21 +61,21 @@ public class PlayerP2PNet : MonoBehaviour
         p2pPortInput.onEndEdit.AddListener(
            delegate(string mText)
            {
-               bool bb = false;
-               int x = 0;
+               bool mPortSaved = false;
+               int mPort = 0;
                if (mText != null && mText.Length > 2)
                {
-                   int.TryParse(mText, out x);
+                   int.TryParse(mText, out mPort);
                }
-               if (x > 0 && x <= IPEndPoint.MaxPort)
+               if (mPort > 0 && mPort <= IPEndPoint.MaxPort)
                {
-                   bb = true;
-                   PlayerPrefs.SetInt(p2pPortSaveKey, x);
+                   mPortSaved = true;
+                   PlayerPrefs.SetInt(p2pPortSaveKey, mPort);
                    PlayerPrefs.Save();
                    LuckyP2PNet.instance.gameServerIsStarted = false;
                    StartCoroutine(LuckyP2PNet.instance.GameServerStart());
                }
-               if (!bb)
+               if (!mPortSaved)
                {
                    GlobalHelper.PopMsg("Port Must Unique and != 0, like: " + LuckyP2PNet.instance.scoketPort.ToString());
                }
@@ -136,7 +136,8 @@ public class PlayerP2PNet : MonoBehaviour
                         PlayerController.instance.stickObject.transform.localEulerAngles.y);
 
                     GameObject gameObjectNow = gameDrawArea.birdgeList[gameDrawArea.birdgeList.Count - 1];
-                    posStr += string.Format(CultureInfo.InvariantCulture, "{0}_{1:F3}_{2:F3}_{3:F3}_", gameDrawArea.birdgeList.Count - 1, gameObjectNow.transform.localEulerAngles.x, gameObjectNow.transform.localEulerAngles.y, gameObjectNow.transform.localScale.z);LuckyP2PNet.instance.SocketSend("120" + posStr);
+                    posStr += string.Format(CultureInfo.InvariantCulture, "{0}_{1:F3}_{2:F3}_{3:F3}_", gameDrawArea.birdgeList.Count - 1, gameObjectNow.transform.localEulerAngles.x, gameObjectNow.transform.localEulerAngles.y, gameObjectNow.transform.localScale.z);
+                    LuckyP2PNet.instance.SocketSend("120" + posStr);
                     gamePlayerPosTimer += 0.05f;
                 }
             }
@@ -462,18 +463,18 @@ public class PlayerP2PNet : MonoBehaviour
             }
             else if (mDataType == "120")
             {
-                GameObject gameObject = null;
+                GameObject playerStick = null;
 
                 GameAreaInfo gameDrawArea = LuckyP2PNet.instance.clientInfos[mClientId].areaInfo;
                 if (gameDrawArea != null)
                 {
-                    gameObject = gameDrawArea.stickObject;
+                    playerStick = gameDrawArea.stickObject;
                 }
                 else
                 {
                     yield break;
                 }
-                if (gameObject == null)
+                if (playerStick == null)
                 {
                     LuckyP2PNet.instance.SocketSend("101?", mClientId);
                     yield break;
@@ -504,7 +505,7 @@ public class PlayerP2PNet : MonoBehaviour
                             gamePlayerPos = targetLocalPos;
                         }
 
-                        LuckyTransformTween luckyTransformTween = gameObject.GetComponent<LuckyTransformTween>();
+                        LuckyTransformTween luckyTransformTween = playerStick.GetComponent<LuckyTransformTween>();
                         float mDelayTime = 0;
                         if (timeLast > 0 && LuckyP2PNet.instance.clientInfos[mClientId].status == 1)
                         {
@@ -570,9 +571,9 @@ public class PlayerP2PNet : MonoBehaviour
 
                 if (LuckyP2PNet.instance.clientInfos[mClientId].areaInfo != null)
                 {
-                    GameObject gameObject = LuckyP2PNet.instance.clientInfos[mClientId].areaInfo.selfObject;
-                    gameObject.transform.DOKill(true);
-                    gameObject.transform.DOLocalMoveY(-5, 0.35f);
+                    GameObject areaObject = LuckyP2PNet.instance.clientInfos[mClientId].areaInfo.selfObject;
+                    areaObject.transform.DOKill(true);
+                    areaObject.transform.DOLocalMoveY(-5, 0.35f);
                     if (LuckyP2PNet.instance.clientInfos[mClientId].areaInfo.stickObject)
                     {
                         LuckyP2PNet.instance.clientInfos[mClientId].areaInfo.stickObject.transform.DOLocalMoveY(-20, 1.5f);
@@ -842,12 +843,12 @@ public class PlayerP2PNet : MonoBehaviour
                 {
                     continue;
                 }
-                string foo = PrivateGameClientInfoSortList[i].GetUserName() + " (" + PrivateGameClientInfoSortList[i].score.ToString() + ")";
+                string playerLine = PrivateGameClientInfoSortList[i].GetUserName() + " (" + PrivateGameClientInfoSortList[i].score.ToString() + ")";
                 if (PrivateGameClientInfoSortList[i].status < 1)
                 {
-                    foo = "<size=30><color=black>" + foo + "</color></size>";
+                    playerLine = "<size=30><color=black>" + playerLine + "</color></size>";
                 }
-                privateGameInfoText.text += foo + "\n";
+                privateGameInfoText.text += playerLine + "\n";
             }
         }
     }
